@@ -1,0 +1,2 @@
+-- SQL Server's GETDATE(), which ActualizaLinhasContagem calls, for the MariaDB stand-in.
+CREATE FUNCTION GETDATE() RETURNS datetime RETURN NOW();
