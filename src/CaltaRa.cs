@@ -730,6 +730,11 @@ namespace CaltaRa
                 {
 
                     OdbcCommand ERP_OdbcCommand = ERP_OdbcDatabase.CreateCommand();
+
+                    if (ERP_OdbcTransaction != null)
+                    {
+                        ERP_OdbcCommand.Transaction = ERP_OdbcTransaction;
+                    }
                     ERP_OdbcCommand.CommandText = sSQL;
                     ERP_OdbcCommand.CommandTimeout = 30 * 60;
 
@@ -743,6 +748,11 @@ namespace CaltaRa
                 else
                 {
                     OleDbCommand ERP_OleDbCommand = ERP_OleDBDatabase.CreateCommand();
+
+                    if (ERP_OleDBTransaction != null)
+                    {
+                        ERP_OleDbCommand.Transaction = ERP_OleDBTransaction;
+                    }
                     ERP_OleDbCommand.CommandText = sSQL;
                     ERP_OleDbCommand.CommandTimeout = 30 * 60;
                     OleDbDataReader dr = ERP_OleDbCommand.ExecuteReader();
@@ -761,8 +771,8 @@ namespace CaltaRa
         }
 
         /// <summary>
-        /// Only one transaction is held per provider; the statements that join it are those sent
-        /// through ERP_RunQryNoResult.
+        /// Only one transaction is held per provider; the statements and queries sent through
+        /// ERP_RunQryNoResult and ERP_RunQryWithResult join it.
         /// </summary>
         public static bool ERP_BeginTransaction(out string sMsg)
         {

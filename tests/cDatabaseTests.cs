@@ -84,6 +84,7 @@ namespace CaltaRa.Tests
 
             Assert.True(cDatabase.ERP_BeginTransaction(out sMsg), sMsg);
             Assert.True(cDatabase.ERP_RunQryNoResult(sInsere, out sMsg), sMsg);
+            Assert.Single(Consulta("SELECT StampLin FROM u_Cynefen_StockLines").Rows);
             Assert.True(cDatabase.ERP_RollBackTransaction());
             Assert.Empty(Consulta("SELECT StampLin FROM u_Cynefen_StockLines").Rows);
 
