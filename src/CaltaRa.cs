@@ -584,13 +584,14 @@ namespace CaltaRa
         }
 
         /// <summary>
-        /// Opens and closes a throwaway connection with the given settings. It reuses the shared
-        /// connection fields and sets both to null in finally, so calling it while connected
-        /// discards the references to the live connection.
+        /// Opens and closes a throwaway connection with the given settings. Its connections are
+        /// local, so the shared connection stays open and in use while it runs.
         /// </summary>
         public static bool ERP_ConnectTest(string ODBC, string Utilizador, string Password, string server, string bd, out string sMsg)
         {
             bool bResult = false;
+            OdbcConnection ERP_OdbcDatabase = null;
+            OleDbConnection ERP_OleDBDatabase = null;
 
             sMsg = "";
             try

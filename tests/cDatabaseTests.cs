@@ -56,8 +56,9 @@ namespace CaltaRa.Tests
         {
             string sMsg;
 
-            Assert.True(cDatabase.ERP_Disconnect(out sMsg), sMsg);
             Assert.True(cDatabase.ERP_ConnectTest("CaltaRa", "caltara", "caltara", "", "", out sMsg), sMsg);
+            Assert.Single(Consulta("SELECT 1").Rows);
+            Assert.True(cDatabase.ERP_Disconnect(out sMsg), sMsg);
             Assert.False(cDatabase.ERP_ConnectTest("CaltaRa", "caltara", "errada", "", "", out sMsg));
             Assert.Contains("Access denied", sMsg);
             Assert.True(cDatabase.ERP_Connect(out sMsg), sMsg);
