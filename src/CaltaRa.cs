@@ -439,15 +439,8 @@ namespace CaltaRa
         {
             string sSQL;
             string sMsg;
-            string sData;
-            string sHora;
 
             sMsg = "";
-
-            DateTime dateTime = DateTime.Now;
-            // sData and sHora are computed but not used in the insert.
-            sData = cStrings.sysLeft(cConversions.sysDateToStringStamp(dateTime, false), 8);
-            sHora = cStrings.sysLeft(cConversions.sysTimeToMSSTime(dateTime, false, false), 6);
 
             sSQL = "";
             sSQL = sSQL + "INSERT INTO " + NomeTabelaTemporaria + "(StampLin) ";
@@ -521,14 +514,8 @@ namespace CaltaRa
         {
             string sSQL;
             string sMsg;
-            string sData;
-            string sHora;
 
             sMsg = "";
-
-            DateTime dateTime = DateTime.Now; 
-            sData = cStrings.sysLeft(cConversions.sysDateToStringStamp(dateTime, false), 8);
-            sHora = cStrings.sysLeft(cConversions.sysTimeToMSSTime(dateTime, false, false), 6);
 
             sSQL = "";
             sSQL = sSQL + "UPDATE u_Cynefen_StockLines SET Syncr = 'S', Status = 'C', SyncrDate=GETDATE(), SyncrUser='" + EscapeSqlText(sUserIntegracao) + "' ";
