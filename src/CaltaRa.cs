@@ -417,13 +417,13 @@ namespace CaltaRa
             // session-local SQL Server temporary table: it exists only on the connection that
             // created it and goes when that connection closes. The counter is per process and only
             // grows; past 999 the suffix simply becomes 4 digits.
-            string stampData = "#Temp" + sData + "_" + tblNUM.ToString().PadLeft(3, '0');
+            string sNomeTabela = "#Temp" + sData + "_" + tblNUM.ToString().PadLeft(3, '0');
 
             sSQL = "";
             // StampLin holds the line keys that ActualizaLinhas and ActualizaLinhasContagem match
             // with "in (select StampLin ...)"; Serial is not filled by
             // InsereStampTabelaTemporaria.
-            sSQL = sSQL + "CREATE TABLE " + stampData + "(StampLin nvarchar(50), Serial nvarchar(50))";
+            sSQL = sSQL + "CREATE TABLE " + sNomeTabela + "(StampLin nvarchar(50), Serial nvarchar(50))";
 
             cDatabase.ERP_RunQryNoResult(sSQL, out sMsg);
 
@@ -432,7 +432,7 @@ namespace CaltaRa
                 throw new Exception("Erro ao criar a tabela temporaria. " + sMsg);
             }
 
-            return stampData;
+            return sNomeTabela;
         }
 
         public static string InsereStampTabelaTemporaria(string StampLin, string NomeTabelaTemporaria)
