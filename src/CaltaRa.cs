@@ -576,9 +576,8 @@ namespace CaltaRa
         /// </summary>
         public static bool ERP_ConnectTest(string ODBC, string Utilizador, string Password, string server, string bd, out string sMsg)
         {
-            bool bResult = false;
-            OdbcConnection ERP_OdbcDatabase = null;
-            OleDbConnection ERP_OleDBDatabase = null;
+            OdbcConnection ERP_OdbcTeste = null;
+            OleDbConnection ERP_OleDBTeste = null;
 
             sMsg = "";
             try
@@ -586,19 +585,18 @@ namespace CaltaRa
 
                 if (ODBC != "")
                 {
-                    ERP_OdbcDatabase = new OdbcConnection("Dsn=" + ODBC + "; Uid=" + Utilizador + ";" + "Pwd=" + Password + ";");
-                    ERP_OdbcDatabase.Open();
-                    ERP_OdbcDatabase.Close();
+                    ERP_OdbcTeste = new OdbcConnection("Dsn=" + ODBC + "; Uid=" + Utilizador + ";" + "Pwd=" + Password + ";");
+                    ERP_OdbcTeste.Open();
+                    ERP_OdbcTeste.Close();
                 }
                 else
                 {
-                    ERP_OleDBDatabase = new OleDbConnection("Provider=SQLOLEDB; Data Source = " + server + "; Initial Catalog=" + bd + "; User Id=" + Utilizador + ";Password=" + Password + ";");
-                    ERP_OleDBDatabase.Open();
-                    ERP_OleDBDatabase.Close();
+                    ERP_OleDBTeste = new OleDbConnection("Provider=SQLOLEDB; Data Source = " + server + "; Initial Catalog=" + bd + "; User Id=" + Utilizador + ";Password=" + Password + ";");
+                    ERP_OleDBTeste.Open();
+                    ERP_OleDBTeste.Close();
                 }
 
-                bResult = true;
-                return bResult;
+                return true;
             }
             catch (Exception ex)
             {
@@ -607,13 +605,13 @@ namespace CaltaRa
             }
             finally
             {
-                if (ERP_OdbcDatabase != null)
+                if (ERP_OdbcTeste != null)
                 {
-                    ERP_OdbcDatabase = null;
+                    ERP_OdbcTeste = null;
                 }
-                if (ERP_OleDBDatabase != null)
+                if (ERP_OleDBTeste != null)
                 {
-                    ERP_OleDBDatabase = null;
+                    ERP_OleDBTeste = null;
                 }
             }
         }
