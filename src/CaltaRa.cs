@@ -389,7 +389,7 @@ namespace CaltaRa
                 // Dots are turned into commas before parsing with the current culture, so "12.5"
                 // becomes "12,5", which reads as 12.5 only where the comma is the decimal
                 // separator.
-                Resultado = Convert.ToDouble(Valor.ToString().Replace(".", ","));
+                Resultado = Convert.ToDouble(Valor.Replace(".", ","));
             }
             else
             {
