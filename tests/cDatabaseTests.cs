@@ -104,7 +104,7 @@ namespace CaltaRa.Tests
 
             DataTable dt = Consulta("SELECT LogType, LogMessage FROM u_CyneFen_Log");
             Assert.Single(dt.Rows);
-            Assert.Equal(6, Convert.ToInt32(dt.Rows[0][0]));
+            Assert.Equal((int)cAppUtils.LogTypes.Log_Sendys, Convert.ToInt32(dt.Rows[0][0]));
             Assert.Equal("Cliente O´Neil", dt.Rows[0][1]);
         }
 
