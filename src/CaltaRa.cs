@@ -576,22 +576,19 @@ namespace CaltaRa
         /// </summary>
         public static bool ERP_ConnectTest(string ODBC, string Utilizador, string Password, string server, string bd, out string sMsg)
         {
-            OdbcConnection ERP_OdbcTeste = null;
-            OleDbConnection ERP_OleDBTeste = null;
-
             sMsg = "";
             try
             {
 
                 if (ODBC != "")
                 {
-                    ERP_OdbcTeste = new OdbcConnection("Dsn=" + ODBC + "; Uid=" + Utilizador + ";" + "Pwd=" + Password + ";");
+                    OdbcConnection ERP_OdbcTeste = new OdbcConnection("Dsn=" + ODBC + "; Uid=" + Utilizador + ";" + "Pwd=" + Password + ";");
                     ERP_OdbcTeste.Open();
                     ERP_OdbcTeste.Close();
                 }
                 else
                 {
-                    ERP_OleDBTeste = new OleDbConnection("Provider=SQLOLEDB; Data Source = " + server + "; Initial Catalog=" + bd + "; User Id=" + Utilizador + ";Password=" + Password + ";");
+                    OleDbConnection ERP_OleDBTeste = new OleDbConnection("Provider=SQLOLEDB; Data Source = " + server + "; Initial Catalog=" + bd + "; User Id=" + Utilizador + ";Password=" + Password + ";");
                     ERP_OleDBTeste.Open();
                     ERP_OleDBTeste.Close();
                 }
@@ -602,17 +599,6 @@ namespace CaltaRa
             {
                 sMsg = ex.Message;
                 return false;
-            }
-            finally
-            {
-                if (ERP_OdbcTeste != null)
-                {
-                    ERP_OdbcTeste = null;
-                }
-                if (ERP_OleDBTeste != null)
-                {
-                    ERP_OleDBTeste = null;
-                }
             }
         }
 
